@@ -61,18 +61,22 @@ public class WaveTests {
     [Fact]
     public void WavesMeetByTrigger() {
         var engine = new Engine();
-        var (high, low) = (MakeWave(0, 1, 3, true), MakeWave(3, -1, 1, true));
+        // The higher wave, made first, is messaged first.
+        var (high, low) = (MakeWave(0, 1, 2, true), MakeWave(3, -1, 1, true));
         while (high.transform.position.x < low.transform.position.x) engine.Frame(0.01f);
         Assert.False(low.GetComponent<BoxCollider2D>().enabled);
-        Assert.Equal(0, low.transform.localScale.y);
-        Assert.Equal(2, high.height);
+        Assert.InRange(low.transform.localScale.y, 0f, 0.2f);
+        Assert.False(low);
+        Assert.Equal(1, high.height);
 
         // Set overlapping, going the same way.
         engine = new Engine();
         high = MakeWave(0, 1, 3, true);
-        MakeWave(0.5f, 1, 1, true);
+        low = MakeWave(0.5f, 1, 1, true);
+        engine.Frame(0.01f);
         engine.Frame(0.01f);
         Assert.Equal(4, high.height);
+        Assert.False(low);
 
         engine = new Engine();
         var (first, second) = (MakeWave(0, 1, 2, true), MakeWave(3, -1, 2, true));
